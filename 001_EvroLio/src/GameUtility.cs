@@ -45,7 +45,7 @@ public static class GameUtility
     public const char BOXDOUBLEUPDOUBLERIGHT = '\xC8'; // double up with double right
     public const char BOXDOUBLEDOWNDOUBLERIGHT = '\xC9'; // double down with double right
     public const char BOXDOUBLEHORIZONTALDOUBLEUP = '\xCA'; // double horizontal with double up
-    public const char BOXDOUBLEHORIZONTALDOUBLEDOWN = '\xCA'; // double horizontal with double down
+    public const char BOXDOUBLEHORIZONTALDOUBLEDOWN = '\xCB'; // double horizontal with double down
     public const char BOXDOUBLEVERTICALDOUBLERIGHT = '\xCC'; // double vertical with double right
     public const char BOXDOUBLEHORIZONTAL = '\xCD'; // double horizontal                          
     public const char BOXDOUBLEHORIZONTALDOUBLEVERTICAL = '\xCE'; // double horizontal with double vertical

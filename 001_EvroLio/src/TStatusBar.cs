@@ -1,0 +1,8 @@
+namespace EvroLio;
+
+/// <summary>
+/// The door's status bar.
+/// </summary>
+public class TStatusBar
+{
+}
