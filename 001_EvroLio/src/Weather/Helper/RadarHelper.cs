@@ -6,11 +6,9 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using EvroLio.Weather.Models;
-using static EvroLio.Weather.Models.WeatherModel;
+using EvroLio.Weather.Models.WeatherModel;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.Advanced;
-using SixLabors.ImageSharp.Drawing;
-using SixLabors.ImageSharp.Drawing.Processing;
 using SixLabors.ImageSharp.Formats;
 using SixLabors.ImageSharp.Formats.Jpeg;
 using SixLabors.ImageSharp.Formats.Png;
@@ -1116,7 +1114,7 @@ namespace EvroLio.Weather.Helper
                 }
             }
 
-            sixelRadar = await FillSixelRadarImages(client, model, mapZoom, latitude, longitude, city, imageZoom, isBeta, expireDate);
+            sixelRadar = await FillSixelRadarImages(client, model, mapZoom, latitude, longitude, city, imageZoom, isBeta, expireDate, apiKey);
 
             // A null result is guarded here as well as an empty one. An empty list leads to the
             // false return with nothing drawn.
@@ -1333,7 +1331,7 @@ namespace EvroLio.Weather.Helper
                 }
             }
 
-            sixelRadar = await FillSixelInfraredImages(client, model, mapZoom, latitude, longitude, city, imageZoom, isBeta, expireDate);     
+            sixelRadar = await FillSixelInfraredImages(client, model, mapZoom, latitude, longitude, city, imageZoom, isBeta, expireDate, apiKey);     
 
             // This is the only guard before playback. An empty list returns false without drawing.
             if (sixelRadar.Count > 0)
@@ -2324,7 +2322,8 @@ namespace EvroLio.Weather.Helper
                                                                      string city, 
                                                                      int imageZoom, 
                                                                      bool isBeta,
-                                                                     string expireDate)
+                                                                     string expireDate,
+                                                                     string apiKey)
         {
             List<string> images = new List<string>();
 
@@ -2342,7 +2341,7 @@ namespace EvroLio.Weather.Helper
             Door.Write($"\u001b[37;1mLoading basemap...");
 
             //Create background image only one time for reuse
-            string backMap = $"https://maps.geoapify.com/v1/staticmap?style=osm-bright-smooth&width=512&height=300&center=lonlat:{longitude},{latitude}&zoom={mapZoom}&apiKey=YOUR_GEOAPIFY_API_KEY";
+            string backMap = $"https://maps.geoapify.com/v1/staticmap?style=osm-bright-smooth&width=512&height=300&center=lonlat:{longitude},{latitude}&zoom={mapZoom}&apiKey={apiKey}";
             byte[] backBytes = await client.GetByteArrayAsync(backMap);
             using Image<Rgba32> background = Image.Load<Rgba32>(backBytes);
 
@@ -2408,7 +2407,8 @@ namespace EvroLio.Weather.Helper
                                                                       string city, 
                                                                       int imageZoom, 
                                                                       bool isBeta,
-                                                                      string expireDate)
+                                                                      string expireDate,
+                                                                      string apiKey)
         {
             List<string> images = new List<string>();
 
@@ -2425,7 +2425,7 @@ namespace EvroLio.Weather.Helper
             Door.Write($"\u001b[37;1mLoading basemap...");
 
             //Create background image only one time for reuse
-            string backMap = $"https://maps.geoapify.com/v1/staticmap?style=osm-bright-smooth&width=512&height=300&center=lonlat:{longitude},{latitude}&zoom={mapZoom}&apiKey=YOUR_GEOAPIFY_API_KEY";
+            string backMap = $"https://maps.geoapify.com/v1/staticmap?style=osm-bright-smooth&width=512&height=300&center=lonlat:{longitude},{latitude}&zoom={mapZoom}&apiKey={apiKey}";
             byte[] backBytes = await client.GetByteArrayAsync(backMap);
             using Image<Rgba32> background = Image.Load<Rgba32>(backBytes);
 
