@@ -7,7 +7,7 @@ namespace EvroLio.Weather.Helper
 	/// starts with its own ANSI SGR colour codes and is padded with spaces, so one scene fully
 	/// overwrites a scene drawn before it.
 	/// </summary>
-	public static class WeatherHelper
+	public static partial class WeatherHelper
 	{
 		/// <summary>
 		/// The sky is white on blue (37;44) with a yellow sun at the left. Dark grey hills

@@ -3,7 +3,7 @@ using System.Text.Json;
 
 namespace EvroLio.Weather.Helper
 {
-    public static class WeatherHelper
+    public static partial class WeatherHelper
     {
         /// <summary>
         /// Returns a human-readable description of weather.  Make sure to reference the correct codes from the API, for various weather providers.
