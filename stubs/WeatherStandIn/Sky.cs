@@ -29,7 +29,7 @@ public static class Sky
 	public static double Temperature(double lat, double lon, DateTime local)
 	{
 		double season = Math.Cos(2 * Math.PI * (local.DayOfYear - 200) / 365.25) * Math.Sign(lat);
-		double baseline = 28 - 0.55 * Math.Abs(lat) + season * (3 + 0.3 * Math.Abs(lat));
+		double baseline = 30 - 0.45 * Math.Abs(lat) + season * (2 + 0.2 * Math.Abs(lat));
 		double hourly = 5 * Math.Sin(2 * Math.PI * (local.TimeOfDay.TotalHours - 9) / 24);
 		double daily = 3 * Math.Sin(DayNumber(local) * 1.7 + lon * 0.3 + lat * 0.2);
 		return baseline + hourly + daily;
