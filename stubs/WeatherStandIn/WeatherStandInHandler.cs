@@ -28,6 +28,9 @@ public partial class WeatherStandInHandler : HttpMessageHandler
 			"api-bdc.net" => BigDataCloud(request),
 			"api.weather.gov" => WeatherGov(request),
 			"api.rainbow.ai" => RainbowAi(request),
+			"api.rainviewer.com" or "tilecache.rainviewer.com" => RainViewer(request),
+			"maps.geoapify.com" => Geoapify(request),
+			"www.wpc.ncep.noaa.gov" or "graphical.weather.gov" or "www.ssec.wisc.edu" or "s.w-x.co" => StaticMap(request),
 			_ => Error(HttpStatusCode.NotFound, "No such host: " + request.RequestUri.Host)
 		};
 		response.RequestMessage = request;
