@@ -4,6 +4,8 @@ using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.PixelFormats;
 using Xunit;
 
+namespace Tests;
+
 /// <summary>
 /// The conversions of ImageProcessing that the radar viewers rest on.
 /// </summary>
