@@ -1,5 +1,6 @@
 // EvroLio's example: a weather door. It asks the caller for a place, finds it (Open-Meteo
-// geocoding), and shows its current conditions under the matching scene, and today's forecast.
+// geocoding), and shows its current conditions under the matching scene, today's forecast, and
+// then the text radar loop around it.
 // Run it locally with -L or from a BBS with -D<DOOR32.SYS>; --stand-in answers the weather
 // services with the stand-in in stubs/WeatherStandIn instead of the internet.
 using System.Globalization;
@@ -91,6 +92,14 @@ static async Task ShowWeather(HttpClient client)
 	Line(20, 7, $"Sun       {Time(today.sunrise[0])} to {Time(today.sunset[0])}, UV index {today.uv_index_max[0]}");
 	Door.GotoXY(1, 22);
 	Door.More();
+
+	// Then the text radar loop around the place, unregistered as every try is: P pauses, E ends.
+	Wx radar = await ApiHelper.GetRadarJson(client);
+	if (radar.radar.past.Count > 0)
+	{
+		Door.ClrScr();
+		await RadarHelper.ConvertRadar(client, radar, 6, place.latitude, place.longitude, place.name, 4, "Radar", true, true, "", false, "", "O", "", false, false, 0);
+	}
 }
 
 static void Line(int row, int colour, string text)
