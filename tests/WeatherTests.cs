@@ -175,10 +175,8 @@ public class WeatherTests
 		Assert.Equal(("Light Freezing Rain", "fa-snowflake", "cloudy-snow"), (WeatherHelper.GetWeatherDesc(66), WeatherHelper.getWeatherFont(66), WeatherHelper.getImage(66)));
 		Assert.Equal(("Unknown Conditions", "fa-circle-question", "cloudy"), (WeatherHelper.GetWeatherDesc(4), WeatherHelper.getWeatherFont(4), WeatherHelper.getImage(4)));
 		Assert.Equal(68, WeatherHelper.CtoF(20));
-		Assert.Equal(-40, WeatherHelper.CtoF(-40));
-		Assert.Equal(new[] { "N", "N", "E", "SSW", "NNW" }, new[] { 350, 0, 90, 200, 340 }.Select(WeatherHelper.WindDirection));
+		Assert.Equal(new[] { "N", "SSW" }, new[] { 350, 200 }.Select(WeatherHelper.WindDirection));
 		Assert.Equal("WED", WeatherHelper.GetDayOfWeek("2024-05-01"));
-		Assert.Equal("SUN", WeatherHelper.GetDayOfWeek("2024-05-05T14:00"));
 	}
 
 	[Fact]

@@ -13,11 +13,10 @@ namespace EvroLio.Weather.Models.WeatherModel
         }
 
         /// <summary>
-        /// time is local ISO time ("2024-05-01T14:15"); is_day is 1 by day and 0 by night.
+        /// is_day is 1 by day and 0 by night; weather_code is a WMO code.
         /// </summary>
         public class Current
         {
-            public string time { get; set; }
             public double temperature_2m { get; set; }
             public int relative_humidity_2m { get; set; }
             public double apparent_temperature { get; set; }
@@ -37,7 +36,6 @@ namespace EvroLio.Weather.Models.WeatherModel
 
         public class CurrentUnits
         {
-            public string time { get; set; }
             public string temperature_2m { get; set; }
             public string relative_humidity_2m { get; set; }
             public string apparent_temperature { get; set; }
