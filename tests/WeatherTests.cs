@@ -182,13 +182,12 @@ public class WeatherTests
 	[Fact]
 	public void SceneReachesTheCallerAsCp437Bytes()
 	{
-		byte[] sent;
-		using (var session = new WeatherTestSession())
+		string text;
+		using (var session = new DoorSession())
 		{
 			WeatherHelper.DrawSunny();
-			sent = session.ReceiveQuiet();
+			text = session.ReceiveQuiet();
 		}
-		string text = Encoding.Latin1.GetString(sent);
 		Assert.Contains("\x1b[12;1H\x1b[33;40m" + new string('\u00DF', 79) + "\x1b[", text);
 		Assert.Contains("\x1b[3;1H\x1b[37;44m        \x1b[33;44m  \u00DC\u00DB\u00DB\u00DB\u00DB\u00DC  ", text);
 		Assert.Contains("\x1b[11;1H\x1b[32;1;40m\u00B0\u00B0\u00B1\u00B1", text);
