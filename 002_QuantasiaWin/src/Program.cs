@@ -6,15 +6,11 @@ using System.Text.Json;
 using System.Text.Json.Serialization;
 using System.Timers;
 using System.Linq;
-using EvroLio.Common;
-using EvroLio.Transfer;
-using EvroLio.File;
 using Tomlyn;
 using Tomlyn.Model;
 using QuantasiaWin.Models;
 using QuantasiaWin.Utils;
 using QuantasiaWin.Methods;
-using QuantasiaWin.Tables;
 
 namespace QuantasiaWin;
 internal partial class Program
