@@ -59,10 +59,11 @@ def main():
     parser.add_argument('--minutes', type=int, default=60)
     parser.add_argument('--name', default='Test Caller')
     parser.add_argument('--alias', default='Caller')
-    parser.add_argument('--dir', default=tempfile.mkdtemp(prefix='bbs-'))
+    parser.add_argument('--dir')
     parser.add_argument('--once', action='store_true', help='serve one caller, then stop')
     parser.add_argument('door', nargs=argparse.REMAINDER)
     args = parser.parse_args()
+    args.dir = args.dir or tempfile.mkdtemp(prefix='bbs-')
     if args.door and args.door[0] == '--':
         args.door = args.door[1:]
     if not args.door:
