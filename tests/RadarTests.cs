@@ -19,13 +19,13 @@ public class RadarTests
 	private static readonly TimeSpan Limit = TimeSpan.FromSeconds(20);
 
 	/// <summary>
-	/// What the door sent until the text has come, read in chunks (sixel frames are large).
+	/// What the door sent until the pattern has come, read in chunks (sixel frames are large).
 	/// </summary>
 	private static string Until(DoorSession session, string expected)
 	{
 		var text = new StringBuilder();
 		byte[] buffer = new byte[65536];
-		while (!text.ToString().Contains(expected))
+		while (!Regex.IsMatch(text.ToString(), expected, RegexOptions.Singleline))
 		{
 			int count = 0;
 			try
@@ -65,7 +65,7 @@ public class RadarTests
 		Assert.DoesNotContain("m\u00DB", shown.Substring(shown.IndexOf("view: 05 of 16")));
 
 		session.Send("P");
-		Until(session, "\x1b[33;1mP\x1b[36;1m)roceed");
+		Until(session, "roceed.*AI-WX Weather");
 		Assert.Equal("", session.ReceiveQuiet(700));
 		session.Send("x");
 		Until(session, " view: ");
@@ -80,7 +80,7 @@ public class RadarTests
 		using var session = new DoorSession();
 		Task<bool> loop = TextLoop(model, 34, -98);
 
-		string shown = Until(session, "Continue viewing blank radar screen? [Y/N]: ");
+		string shown = Until(session, Regex.Escape("Continue viewing blank radar screen? [Y/N]: "));
 		Assert.Contains("did not detect any blips", shown);
 		Assert.DoesNotContain(" view: ", shown);
 		session.Send("N");
@@ -108,7 +108,7 @@ public class RadarTests
 	{
 		using var session = new DoorSession();
 		Assert.True(await RadarHelper.ConvertSixelMap(_client, "M").WaitAsync(Limit));
-		Assert.Matches("\x1bPq\"1;1;640;360#", Until(session, "\x1b\\"));
+		Assert.Matches("\x1bPq\"1;1;640;360#", Until(session, "\x1b\\\\"));
 
 		Task<bool> map = Task.Run(() => RadarHelper.ConvertSixelMap(_client, "Z"));
 		Assert.Contains("An error occurred", Until(session, "Press Any Key"));
