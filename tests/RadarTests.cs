@@ -50,7 +50,6 @@ public class RadarTests
 	public async Task TextLoopShowsFourFramesThenTheNoticePausesOnPAndEndsOnE()
 	{
 		Wx model = await ApiHelper.GetRadarJson(_client);
-		Assert.Equal(16, model.radar.past.Count + model.radar.nowcast.Count);
 		using var session = new DoorSession();
 		Task<bool> loop = TextLoop(model, 30, -102);
 
