@@ -50,20 +50,30 @@ public class DoorTests
 	}
 
 	[Fact]
-	public void MoreShowsThenErasesItsPrompt()
+	public async Task MoreShowsThenErasesItsPrompt()
 	{
 		using var session = new DoorSession();
+		string ansi = Door.MOREPrompt.ANSI;
+		int length = Door.MOREPrompt.ANSILength;
 		Door.MOREPrompt.ANSI = "|00 |4F Press Any Key ";
 		Door.MOREPrompt.ANSILength = 17;
-		Door.GotoXY(1, 2);
-		var more = Task.Run(Door.More);
-		string shown = session.ReceiveUntil("Key ");
-		Assert.Contains("\x1b[0;30;40m \x1b[0;1;37;41m Press Any Key ", shown);
-		Assert.Equal("  Press Any Key", new TestScreen(shown).Row(2));
+		try
+		{
+			Door.GotoXY(1, 2);
+			var more = Task.Run(Door.More);
+			string shown = session.ReceiveUntil("Key ");
+			Assert.Contains("\x1b[0;30;40m \x1b[0;1;37;41m Press Any Key ", shown);
+			Assert.Equal("  Press Any Key", new TestScreen(shown).Row(2));
 
-		session.Send("x");
-		Assert.True(more.Wait(5000));
-		Assert.Equal("", new TestScreen(shown + session.ReceiveQuiet()).Row(2));
+			session.Send("x");
+			await more.WaitAsync(TimeSpan.FromSeconds(5));
+			Assert.Equal("", new TestScreen(shown + session.ReceiveQuiet()).Row(2));
+		}
+		finally
+		{
+			Door.MOREPrompt.ANSI = ansi;
+			Door.MOREPrompt.ANSILength = length;
+		}
 	}
 
 	[Fact]
