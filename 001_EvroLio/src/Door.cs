@@ -36,6 +36,7 @@ public static class Door
 	private const int IdleMinutes = 5;
 
 	private static readonly object WriteLock = new object();
+	private static readonly AutoResetEvent KeyWanted = new AutoResetEvent(false);
 	private static BlockingCollection<char> _keys = new BlockingCollection<char>();
 	private static CancellationTokenSource _session = new CancellationTokenSource();
 	private static Socket _socket;
@@ -45,6 +46,8 @@ public static class Door
 	private static DateTime? _timeUp;
 	private static bool _warned;
 	private static bool _hungUp;
+	private static int _waiting;
+	private static long _polled;
 	private static int _fore = 7;
 	private static int _back;
 	private static Timer _clock;
@@ -428,6 +431,8 @@ public static class Door
 	/// </summary>
 	public static char? ReadKey()
 	{
+		Interlocked.Increment(ref _waiting);
+		KeyWanted.Set();
 		try
 		{
 			char key = _keys.Take();
@@ -438,6 +443,10 @@ public static class Door
 		{
 			return null;
 		}
+		finally
+		{
+			Interlocked.Decrement(ref _waiting);
+		}
 	}
 
 	/// <summary>
@@ -445,6 +454,11 @@ public static class Door
 	/// </summary>
 	public static bool KeyPressed()
 	{
+		if (_keys.Count == 0)
+		{
+			_polled = Environment.TickCount64;
+			KeyWanted.Set();
+		}
 		return _keys.Count > 0;
 	}
 
@@ -489,7 +503,8 @@ public static class Door
 
 	/// <summary>
 	/// Queues the caller's keys, consuming telnet commands: a telnet Enter (CR LF or CR NUL) is
-	/// one '\r'.
+	/// one '\r'. It takes bytes only while ReadKey waits or KeyPressed was just asked, so that a
+	/// transfer program started on the connection gets all that the caller sends.
 	/// </summary>
 	private static void ReadConnection(Socket socket, CancellationToken token)
 	{
@@ -502,7 +517,24 @@ public static class Door
 			int count;
 			try
 			{
-				count = socket.Receive(buffer);
+				if (keys.Count > 0 || (_waiting == 0 && Environment.TickCount64 - _polled > 100))
+				{
+					KeyWanted.WaitOne(50);
+					// Meanwhile a hang-up shows as a readable connection with nothing to read.
+					if (!socket.Poll(0, SelectMode.SelectRead) || socket.Receive(buffer, 0, 1, SocketFlags.Peek) > 0)
+					{
+						continue;
+					}
+					count = 0;
+				}
+				else if (!socket.Poll(50000, SelectMode.SelectRead))
+				{
+					continue;
+				}
+				else
+				{
+					count = socket.Receive(buffer);
+				}
 			}
 			catch (Exception ex) when (ex is SocketException || ex is ObjectDisposedException)
 			{
