@@ -86,8 +86,8 @@ public class DoorTests
 		try
 		{
 			session.Caller.Close();
-			Assert.True(hungUp.Wait(5000));
 			Assert.Null(Door.ReadKey());
+			Assert.True(hungUp.IsSet);
 		}
 		finally
 		{

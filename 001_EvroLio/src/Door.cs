@@ -36,7 +36,8 @@ public static class Door
 	private const int IdleMinutes = 5;
 
 	private static readonly object WriteLock = new object();
-	private static readonly AutoResetEvent KeyWanted = new AutoResetEvent(false);
+	private static readonly object ReadLock = new object();
+	private static readonly byte[] Received = new byte[1024];
 	private static BlockingCollection<char> _keys = new BlockingCollection<char>();
 	private static CancellationTokenSource _session = new CancellationTokenSource();
 	private static Socket _socket;
@@ -46,8 +47,8 @@ public static class Door
 	private static DateTime? _timeUp;
 	private static bool _warned;
 	private static bool _hungUp;
-	private static int _waiting;
-	private static long _polled;
+	private static TelnetNegotiationState _telnet;
+	private static bool _afterCr;
 	private static int _fore = 7;
 	private static int _back;
 	private static Timer _clock;
@@ -103,6 +104,8 @@ public static class Door
 		_session = new CancellationTokenSource();
 		_keys = new BlockingCollection<char>();
 		_hungUp = false;
+		_telnet = TelnetNegotiationState.Data;
+		_afterCr = false;
 		_warned = false;
 		_timeUp = null;
 		_lastKey = DateTime.Now;
@@ -138,14 +141,10 @@ public static class Door
 			LORLEDORLog.Log(LogLevel.Info, "Local login");
 		}
 
-		CancellationToken token = _session.Token;
 		if (LocalLogin)
 		{
+			CancellationToken token = _session.Token;
 			new Thread(() => ReadConsole(token)) { IsBackground = true }.Start();
-		}
-		else
-		{
-			new Thread(() => ReadConnection(_socket, token)) { IsBackground = true }.Start();
 		}
 		_clock = new Timer(_ => CheckTime(), null, 1000, 1000);
 	}
@@ -188,6 +187,7 @@ public static class Door
 	public static void Shutdown()
 	{
 		_session.Cancel();
+		_keys.CompleteAdding();
 		_clock?.Dispose();
 		_clock = null;
 		lock (WriteLock)
@@ -431,21 +431,30 @@ public static class Door
 	/// </summary>
 	public static char? ReadKey()
 	{
-		Interlocked.Increment(ref _waiting);
-		KeyWanted.Set();
-		try
+		while (true)
 		{
-			char key = _keys.Take();
-			_lastKey = DateTime.Now;
-			return key;
-		}
-		catch (InvalidOperationException)
-		{
-			return null;
-		}
-		finally
-		{
-			Interlocked.Decrement(ref _waiting);
+			if (_keys.TryTake(out char key))
+			{
+				_lastKey = DateTime.Now;
+				return key;
+			}
+			if (LocalLogin)
+			{
+				try
+				{
+					key = _keys.Take();
+					_lastKey = DateTime.Now;
+					return key;
+				}
+				catch (InvalidOperationException)
+				{
+					return null;
+				}
+			}
+			if (!ReceiveKeys(true))
+			{
+				return null;
+			}
 		}
 	}
 
@@ -454,10 +463,9 @@ public static class Door
 	/// </summary>
 	public static bool KeyPressed()
 	{
-		if (_keys.Count == 0)
+		if (_keys.Count == 0 && !LocalLogin)
 		{
-			_polled = Environment.TickCount64;
-			KeyWanted.Set();
+			ReceiveKeys(false);
 		}
 		return _keys.Count > 0;
 	}
@@ -494,102 +502,112 @@ public static class Door
 				HangUp(token);
 				return;
 			}
-			if (!token.IsCancellationRequested && key != '\n')
+			if (!token.IsCancellationRequested && key != '\n' && !keys.IsAddingCompleted)
 			{
-				keys.Add((char)key);
+				keys.TryAdd((char)key);
 			}
 		}
 	}
 
 	/// <summary>
-	/// Queues the caller's keys, consuming telnet commands: a telnet Enter (CR LF or CR NUL) is
-	/// one '\r'. It takes bytes only while ReadKey waits or KeyPressed was just asked, so that a
-	/// transfer program started on the connection gets all that the caller sends.
+	/// Reads the caller's keys from the connection, only when asked, so that a transfer program
+	/// started on the connection gets all that the caller sends. Without wait it takes only what
+	/// has come. False when the caller is gone.
 	/// </summary>
-	private static void ReadConnection(Socket socket, CancellationToken token)
+	private static bool ReceiveKeys(bool wait)
 	{
-		BlockingCollection<char> keys = _keys;
-		TelnetNegotiationState state = TelnetNegotiationState.Data;
-		bool afterCr = false;
-		byte[] buffer = new byte[1024];
-		while (!token.IsCancellationRequested)
+		Socket socket = _socket;
+		CancellationToken token = _session.Token;
+		if (socket == null || _hungUp)
 		{
-			int count;
-			try
+			return false;
+		}
+		if (wait)
+		{
+			Monitor.Enter(ReadLock);
+		}
+		else if (!Monitor.TryEnter(ReadLock))
+		{
+			return true;
+		}
+		try
+		{
+			// Without wait, read only when something has come; a hang-up shows as a readable
+			// connection with nothing to read, and Receive then gives 0.
+			if (!wait && socket.Available == 0 && !socket.Poll(0, SelectMode.SelectRead))
 			{
-				if (keys.Count > 0 || (_waiting == 0 && Environment.TickCount64 - _polled > 100))
-				{
-					KeyWanted.WaitOne(50);
-					// Meanwhile a hang-up shows as a readable connection with nothing to read.
-					if (!socket.Poll(0, SelectMode.SelectRead) || socket.Receive(buffer, 0, 1, SocketFlags.Peek) > 0)
-					{
-						continue;
-					}
-					count = 0;
-				}
-				else if (!socket.Poll(50000, SelectMode.SelectRead))
-				{
-					continue;
-				}
-				else
-				{
-					count = socket.Receive(buffer);
-				}
+				return true;
 			}
-			catch (Exception ex) when (ex is SocketException || ex is ObjectDisposedException)
-			{
-				count = 0;
-			}
+			int count = socket.Receive(Received);
 			if (count == 0)
 			{
 				HangUp(token);
-				return;
+				return false;
 			}
-			for (int i = 0; i < count; i++)
+			Parse(count);
+			return true;
+		}
+		catch (Exception ex) when (ex is SocketException || ex is ObjectDisposedException)
+		{
+			HangUp(token);
+			return false;
+		}
+		finally
+		{
+			Monitor.Exit(ReadLock);
+		}
+	}
+
+	/// <summary>
+	/// Queues the keys among the bytes received, consuming telnet commands: a telnet Enter (CR LF
+	/// or CR NUL) is one '\r'.
+	/// </summary>
+	private static void Parse(int count)
+	{
+		for (int i = 0; i < count; i++)
+		{
+			byte b = Received[i];
+			switch (_telnet)
 			{
-				byte b = buffer[i];
-				switch (state)
-				{
-					case TelnetNegotiationState.Data:
-						if (b == (byte)TelnetCommand.IAC)
-						{
-							state = TelnetNegotiationState.IAC;
-						}
-						else if (!(afterCr && (b == 10 || b == 0)))
-						{
-							keys.Add((char)b);
-						}
-						afterCr = b == 13;
-						break;
-					case TelnetNegotiationState.IAC:
-						afterCr = false;
-						state = (TelnetCommand)b switch
-						{
-							TelnetCommand.IAC => TelnetNegotiationState.Data,
-							TelnetCommand.Do => TelnetNegotiationState.Do,
-							TelnetCommand.Dont => TelnetNegotiationState.Dont,
-							TelnetCommand.Will => TelnetNegotiationState.Will,
-							TelnetCommand.Wont => TelnetNegotiationState.Wont,
-							TelnetCommand.Subnegotiation => TelnetNegotiationState.Subnegotiation,
-							_ => TelnetNegotiationState.Data
-						};
-						if (b == (byte)TelnetCommand.IAC)
-						{
-							keys.Add((char)b);
-						}
-						break;
-					case TelnetNegotiationState.Subnegotiation:
-					case TelnetNegotiationState.SubnegotiationData:
-						state = b == (byte)TelnetCommand.IAC ? TelnetNegotiationState.SubnegotiationIAC : TelnetNegotiationState.SubnegotiationData;
-						break;
-					case TelnetNegotiationState.SubnegotiationIAC:
-						state = b == (byte)TelnetCommand.EndSubnegotiation ? TelnetNegotiationState.Data : TelnetNegotiationState.SubnegotiationData;
-						break;
-					default:
-						// The option byte after DO, DONT, WILL or WONT.
-						state = TelnetNegotiationState.Data;
-						break;
-				}
+				case TelnetNegotiationState.Data:
+					if (b == (byte)TelnetCommand.IAC)
+					{
+						_telnet = TelnetNegotiationState.IAC;
+					}
+					else if (!(_afterCr && (b == 10 || b == 0)))
+					{
+						_keys.Add((char)b);
+					}
+					_afterCr = b == 13;
+					break;
+				case TelnetNegotiationState.IAC:
+					_afterCr = false;
+					_telnet = (TelnetCommand)b switch
+					{
+						TelnetCommand.IAC => TelnetNegotiationState.Data,
+						TelnetCommand.Do => TelnetNegotiationState.Do,
+						TelnetCommand.Dont => TelnetNegotiationState.Dont,
+						TelnetCommand.Will => TelnetNegotiationState.Will,
+						TelnetCommand.Wont => TelnetNegotiationState.Wont,
+						TelnetCommand.Subnegotiation => TelnetNegotiationState.Subnegotiation,
+						_ => TelnetNegotiationState.Data
+					};
+					if (b == (byte)TelnetCommand.IAC)
+					{
+						_keys.Add((char)b);
+					}
+					break;
+				case TelnetNegotiationState.Subnegotiation:
+				case TelnetNegotiationState.SubnegotiationData:
+					_telnet = b == (byte)TelnetCommand.IAC ? TelnetNegotiationState.SubnegotiationIAC : TelnetNegotiationState.SubnegotiationData;
+					break;
+				case TelnetNegotiationState.SubnegotiationIAC:
+					_telnet = b == (byte)TelnetCommand.EndSubnegotiation ? TelnetNegotiationState.Data : TelnetNegotiationState.SubnegotiationData;
+					break;
+				default:
+					// The option byte after DO, DONT, WILL or WONT.
+					_telnet = TelnetNegotiationState.Data;
+					break;
 			}
 		}
 	}
