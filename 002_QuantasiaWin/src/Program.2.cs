@@ -542,7 +542,7 @@ internal partial class Program
     {
         lock (LogLock)
         {
-            File.AppendAllText(Path.Combine(AppContext.BaseDirectory, "QuantasiaWin.log"), $"{DateTime.Now:yyyy-MM-dd HH:mm:ss} [{e.Level}] {e.Message}{Environment.NewLine}");
+            File.AppendAllText(Path.Combine(ProcessUtils.StartupPath, "QuantasiaWin.log"), $"{DateTime.Now:yyyy-MM-dd HH:mm:ss} [{e.Level}] {e.Message}{Environment.NewLine}");
         }
     }
 

@@ -1,3 +1,4 @@
+using EvroLio;
 using QuantasiaWin.Models;
 using Tomlyn;
 
@@ -8,7 +9,7 @@ namespace QuantasiaWin.Utils;
 /// </summary>
 public static class TomlUtils
 {
-    public static string ConfigPath => Path.Combine(AppContext.BaseDirectory, "QuantasiaWin.toml");
+    public static string ConfigPath => Path.Combine(ProcessUtils.StartupPath, "QuantasiaWin.toml");
 
     /// <summary>
     /// The whole config file.
