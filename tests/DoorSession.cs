@@ -1,5 +1,6 @@
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.InteropServices;
 using System.Text;
 using EvroLio;
 
@@ -15,15 +16,13 @@ public sealed class DoorSession : IDisposable
 {
 	public DoorSession(int access = 100, int minutes = 60)
 	{
-		var listener = new TcpListener(IPAddress.Loopback, 0);
-		listener.Start();
-		Caller = new TcpClient();
-		Caller.Connect((IPEndPoint)listener.LocalEndpoint);
-		Socket door = listener.AcceptSocket();
-		listener.Stop();
+		(Socket door, TcpClient caller) = Connect();
+		Caller = caller;
 		int handle = (int)door.Handle;
-		// Door owns the descriptor from here on and closes it at Shutdown.
+		// Door owns the descriptor from here on and closes it at Shutdown. As a BBS hands it
+		// over, child processes of the door (a transfer program) may inherit it.
 		door.SafeHandle.SetHandleAsInvalid();
+		Assert.Equal(0, fcntl(handle, 2 /* F_SETFD */, 0));
 		DropFile = Path.Combine(Path.GetTempPath(), $"door32-{Guid.NewGuid():N}.sys");
 		System.IO.File.WriteAllLines(DropFile, new[] { "2", handle.ToString(), "38400", "Test BBS", "1", "Real Name", "Alias", access.ToString(), minutes.ToString(), "1", "1" });
 		Door.Startup(new[] { "-D" + DropFile });
@@ -33,6 +32,20 @@ public sealed class DoorSession : IDisposable
 	}
 
 	public TcpClient Caller { get; }
+
+	/// <summary>
+	/// A loopback connection: the door's end and the caller's.
+	/// </summary>
+	public static (Socket Door, TcpClient Caller) Connect()
+	{
+		var listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		var caller = new TcpClient();
+		caller.Connect((IPEndPoint)listener.LocalEndpoint);
+		Socket door = listener.AcceptSocket();
+		listener.Stop();
+		return (door, caller);
+	}
 
 	public string DropFile { get; }
 
@@ -93,4 +106,7 @@ public sealed class DoorSession : IDisposable
 		Caller.Dispose();
 		System.IO.File.Delete(DropFile);
 	}
+
+	[DllImport("libc", SetLastError = true)]
+	private static extern int fcntl(int fd, int cmd, int arg);
 }

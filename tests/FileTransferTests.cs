@@ -17,12 +17,12 @@ public sealed class FileTransferTests : IDisposable
 	[Fact]
 	public async Task RawSocketSendArrivesWhole()
 	{
-		var (door, caller) = Connect();
+		var (door, caller) = DoorSession.Connect();
 		using (door)
 		using (caller)
 		{
 			string file = MakeFile("raw.bin");
-			Task<int> rz = Rz(caller);
+			Task<int> rz = Rz(caller.Client);
 			Assert.True(await Bounded(() => LorledorFileTransfer.SendFileRawSocketAsync(file, door, "sz")));
 			await AssertArrived(rz, file);
 		}
@@ -36,7 +36,6 @@ public sealed class FileTransferTests : IDisposable
 	public async Task SexyzSendOnTheDoorConnectionArrivesWhole(string send)
 	{
 		using var session = new DoorSession();
-		Inheritable(Door.DropInfo.SocketHandle);
 		string[] files = { MakeFile("first.bin"), MakeFile("second.bin") };
 		Task<int> rz = Rz(session.Caller.Client);
 		Func<Task<bool>> call = send switch
@@ -55,12 +54,12 @@ public sealed class FileTransferTests : IDisposable
 	[InlineData(nameof(LorledorFileTransfer.SendFileWithLrzszBatch))]
 	public async Task LrzszSendOnStandardInputAndOutputArrivesWhole(string send)
 	{
-		var (door, caller) = Connect();
+		var (door, caller) = DoorSession.Connect();
 		using (door)
 		using (caller)
 		{
 			string[] files = { MakeFile("first.bin"), MakeFile("second.bin") };
-			Task<int> rz = Rz(caller);
+			Task<int> rz = Rz(caller.Client);
 			// The connection is the door's standard input and output for the call, as on a Linux BBS.
 			int input = dup(0), output = dup(1);
 			dup2((int)door.Handle, 0);
@@ -88,7 +87,6 @@ public sealed class FileTransferTests : IDisposable
 	public async Task MissingFileEndsInTransferFailedAndAKey()
 	{
 		using var session = new DoorSession();
-		Inheritable(Door.DropInfo.SocketHandle);
 		Task<bool> sent = Bounded(() => LorledorFileTransfer.SendFileWithSexyZAsync(Path.Combine(_folder, "missing.bin"), Door.ConnectionStream));
 
 		session.ReceiveUntil("Transfer failed sz: cannot open");
@@ -98,26 +96,10 @@ public sealed class FileTransferTests : IDisposable
 
 	public void Dispose() => Directory.Delete(_folder, true);
 
-	private static (Socket Door, Socket Caller) Connect()
-	{
-		var listener = new TcpListener(IPAddress.Loopback, 0);
-		listener.Start();
-		var caller = new Socket(SocketType.Stream, ProtocolType.Tcp);
-		caller.Connect(listener.LocalEndpoint);
-		Socket door = listener.AcceptSocket();
-		listener.Stop();
-		return (door, caller);
-	}
-
 	/// <summary>
 	/// Runs the send on the thread pool, failing the test if it takes over a minute.
 	/// </summary>
 	private static Task<bool> Bounded(Func<Task<bool>> send) => Task.Run(send).WaitAsync(TimeSpan.FromSeconds(60));
-
-	/// <summary>
-	/// Lets child processes inherit the descriptor, as the BBS hands it to the door.
-	/// </summary>
-	private static void Inheritable(int descriptor) => Assert.Equal(0, fcntl(descriptor, 2 /* F_SETFD */, 0));
 
 	/// <summary>
 	/// A file of random bytes (every byte value, so ZMODEM escaping is crossed) in the send folder.
@@ -193,9 +175,6 @@ public sealed class FileTransferTests : IDisposable
 			Assert.Equal(File.ReadAllBytes(file), File.ReadAllBytes(Path.Combine(_folder, "receive", Path.GetFileName(file))));
 		}
 	}
-
-	[DllImport("libc", SetLastError = true)]
-	private static extern int fcntl(int fd, int cmd, int arg);
 
 	[DllImport("libc", SetLastError = true)]
 	private static extern int dup(int fd);
