@@ -25,6 +25,13 @@ public sealed class FileTransferTests : IDisposable
 			Task<int> rz = Rz(caller.Client);
 			Assert.True(await Bounded(() => LorledorFileTransfer.SendFileRawSocketAsync(file, door, "sz")));
 			await AssertArrived(rz, file);
+
+			// What the caller sends after the send is the door's to read.
+			caller.Client.Send(new[] { (byte)'x' });
+			door.ReceiveTimeout = 5000;
+			byte[] received = new byte[1];
+			Assert.Equal(1, door.Receive(received));
+			Assert.Equal((byte)'x', received[0]);
 		}
 	}
 
@@ -47,6 +54,12 @@ public sealed class FileTransferTests : IDisposable
 		};
 		Assert.True(await Bounded(call));
 		await AssertArrived(rz, send.EndsWith("Batch") ? files : files[..1]);
+
+		// The door still waits for the caller's keys after the send.
+		Task<char?> key = Task.Run(Door.ReadKey);
+		await Task.Delay(200);
+		session.Send("x");
+		Assert.Equal('x', await key.WaitAsync(TimeSpan.FromSeconds(5)));
 	}
 
 	[Theory]

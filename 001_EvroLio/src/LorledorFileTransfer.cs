@@ -179,8 +179,9 @@ namespace EvroLio
                         throw new InvalidOperationException("Failed to start process.");
                     }
 
+                    Task<string> outputRead = process.StandardOutput.ReadToEndAsync();
                     string error = process.StandardError.ReadToEnd();
-                    string output = process.StandardOutput.ReadToEnd();
+                    string output = await outputRead;
                     process.WaitForExit();
 
                     await Task.Delay(6000);
@@ -236,8 +237,9 @@ namespace EvroLio
 
                 using (var process = Process.Start(psi))
                 {
+                    Task<string> outputRead = process.StandardOutput.ReadToEndAsync();
                     string errorData = process.StandardError.ReadToEnd();
-                    string outputData = process.StandardOutput.ReadToEnd();
+                    string outputData = await outputRead;
                     process.WaitForExit();
 
                     Thread.Sleep(250);
@@ -315,9 +317,11 @@ namespace EvroLio
             }
             else if (socket.CanRead)
             {
+                int readTimeout = socket.ReadTimeout;
                 socket.ReadTimeout = 50; // ms
                 try { read = socket.Read(buffer, 0, byteCount); }
                 catch { /* ignore timeout */ }
+                socket.ReadTimeout = readTimeout;
             }
 
             var sb = new StringBuilder();
@@ -356,14 +360,14 @@ namespace EvroLio
             var stderr = proc.StandardError.BaseStream;
             var stdin = proc.StandardInput.BaseStream;
 
-            // socket → sz
-            _ = Task.Run(async () =>
+            // socket → sz, until sz has exited, so that the caller's later input stays on the socket
+            var inPump = Task.Run(async () =>
             {
                 var buf = new byte[4096];
                 while (!ct.IsCancellationRequested && !proc.HasExited)
                 {
                     int n;
-                    try { n = socket.Receive(buf); } catch { break; }
+                    try { if (!socket.Poll(100000, SelectMode.SelectRead)) continue; n = socket.Receive(buf); } catch { break; }
                     if (n <= 0) break;
                     try
                     {
@@ -388,21 +392,23 @@ namespace EvroLio
                 }
             }, ct);
 
-            // sz stderr → socket
+            // sz stderr → the door's standard error, kept out of the protocol stream on the socket
             var errPump = Task.Run(async () =>
             {
                 var buf = new byte[4096];
+                var doorError = Console.OpenStandardError();
                 while (!ct.IsCancellationRequested)
                 {
                     int n;
                     try { n = await stderr.ReadAsync(buf, 0, buf.Length, ct); } catch { break; }
                     if (n <= 0) break;
-                    try { socket.Send(buf.AsSpan(0, n)); } catch { break; }
+                    try { doorError.Write(buf, 0, n); } catch { break; }
                 }
             }, ct);
 
             await Task.WhenAll(outPump, errPump);
             proc.WaitForExit();
+            await inPump;
 
             await Task.Delay(300, ct);
             byte[] nudge = new byte[] { (byte)' ' };
