@@ -47,6 +47,12 @@ public class DoorTests
 		session.Send("ab\x1b");
 		Assert.Null(Door.TextBox("", CharacterMask.Alpha, '*', 4, 4, 14));
 		Assert.Equal("**", new TestScreen(session.ReceiveQuiet()).Row(1).Trim());
+
+		// The file name masks take none of the characters that their comments exclude.
+		session.Send("a\\:*b\r");
+		Assert.Equal("ab", Door.TextBox("", CharacterMask.FileName, '\0', 8, 8, 14));
+		session.Send("a\\:?\r");
+		Assert.Equal("a?", Door.TextBox("", CharacterMask.FileNameWithWildcard, '\0', 8, 8, 14));
 	}
 
 	[Fact]

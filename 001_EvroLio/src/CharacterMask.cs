@@ -47,12 +47,12 @@ public static class CharacterMask
 	/// <summary>
 	/// Allow valid file name characters but not any of these: \ / : * ? " < > |
 	/// </summary>
-	public const string FileName = """1234567890-=\qwertyuiop[]asdfghjkl;'zxcvbnm,.~!@#$%^&*()_+QWERTYUIOP{}ASDFGHJKL:ZXCVBNM """;
+	public const string FileName = """1234567890-=qwertyuiop[]asdfghjkl;'zxcvbnm,.~!@#$%^&()_+QWERTYUIOP{}ASDFGHJKLZXCVBNM """;
 
 	/// <summary>
 	/// Allow valid file name characters but not any of these: \ / : * " < > |
 	/// </summary>
-	public const string FileNameWithWildcard = """1234567890-=\qwertyuiop[]asdfghjkl;'zxcvbnm,.~!@#$%^&()_+QWERTYUIOP{}ASDFGHJKL:ZXCVBNM? """;
+	public const string FileNameWithWildcard = """1234567890-=qwertyuiop[]asdfghjkl;'zxcvbnm,.~!@#$%^&()_+QWERTYUIOP{}ASDFGHJKLZXCVBNM? """;
 
 	/// <summary>
 	/// Allow numeric, ',', 'c' or 'C'
