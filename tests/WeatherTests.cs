@@ -159,9 +159,11 @@ public class WeatherTests
 		Assert.Equal(("Town", "a@b.c", "key"), (north.city, north.email, north.apikey));
 		var east = GeoCalculator.CalculateNewCoordinates(60, 10, 100, "E", null, null, null);
 		Assert.Equal(60, east.lat);
-		Assert.Equal(11.8, east.lon);
+		Assert.Equal(11.798643212, east.lon, 9);
 		var southWest = GeoCalculator.CalculateNewCoordinates(60, 10, 100, "SW", null, null, null);
-		Assert.Equal((59.100678394, 8.2), (southWest.lat, southWest.lon));
+		// A diagonal lands the same 100 km away, about 70.7 km on each axis.
+		Assert.Equal(59.364083594, southWest.lat, 9);
+		Assert.Equal(8.728167188, southWest.lon, 9);
 		Assert.Equal(-0.899321606, GeoCalculator.CalculateNewCoordinatesSimple(0, 0, 100, "S").lat, 9);
 		Assert.Throws<ArgumentException>(() => GeoCalculator.CalculateNewCoordinates(0, 0, 1, "X", null, null, null));
 		Assert.Throws<ArgumentException>(() => GeoCalculator.CalculateNewCoordinatesSimple(0, 0, 1, "NE"));

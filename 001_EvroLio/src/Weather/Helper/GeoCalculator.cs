@@ -22,6 +22,10 @@ namespace EvroLio.Weather.Helper
             // The angular distance is kilometers divided by the earth radius, so 100 km is about
             // 0.0157 rad, or 0.90°.
             double distanceRad = kilometers / 6371.0;
+            // A diagonal splits the distance over both axes, so NE, NW, SE and SW also land the
+            // given kilometers away.
+            if (direction.Length == 2)
+                distanceRad /= Math.Sqrt(2);
 
             double newLatRad = latRad;
             double newLonRad = lonRad;
@@ -45,8 +49,6 @@ namespace EvroLio.Weather.Helper
                 case "W":
                     newLonRad -= distanceRad / Math.Cos(latRad);
                     break;
-                // Diagonals apply the full distance on each axis, so the real offset is about 1.41
-                // times kilometers.
                 case "NW":
                     newLatRad += distanceRad;
                     newLonRad -= distanceRad / Math.Cos(latRad);
@@ -72,10 +74,9 @@ namespace EvroLio.Weather.Helper
             // Convert new latitude and longitude back to degrees
             double newLatitude = RadianToDegree(newLatRad);
             double newLongitude = RadianToDegree(newLonRad);
-            // Latitude is rounded to 9 decimals and longitude to only 2, which is about 1 km
-            // east-west at the equator.
+            // Latitude and longitude are both rounded to 9 decimals.
             latLon.lat = Math.Round(newLatitude,9);
-            latLon.lon = Math.Round(newLongitude,2);
+            latLon.lon = Math.Round(newLongitude,9);
 
             return latLon;
         }
