@@ -80,7 +80,9 @@ namespace EvroLio
                 Bottom = (short)(height - 1)
             };
 
-            ReadConsoleOutput(hConsoleOutput, _saved, _size, new COORD(0, 0), ref _region);
+            // A failed read leaves nothing saved, so Restore does not write back a blank buffer.
+            if (!ReadConsoleOutput(hConsoleOutput, _saved, _size, new COORD(0, 0), ref _region))
+                _saved = null;
         }
 
         public void Restore()
