@@ -425,23 +425,23 @@ namespace EvroLio.Weather.Helper
                         res.tile.Add(Convert.ToBase64String(imageData));
                         res.time.Add(timeStamp);
                     }
-
-                    // The timestamp only moves forward when no exception was thrown. A failed
-                    // frame makes every later frame reuse its time.
-                    if (i < 2)
-                    {
-                        timeStamp = timeStamp + 1200;
-                    }
-                    else
-                    {
-                        timeStamp = timeStamp + 600;
-                    }
                 }
                 catch (Exception ex)
                 {
                     Door.TextColor(12);
                     Door.GotoXY(1, 8);
                     Door.Write($"Failed for image: {i}, time: {timeStamp}: {ex.Message}");
+                }
+
+                // The timestamp moves forward after a failed frame too, so later frames keep
+                // their own times.
+                if (i < 2)
+                {
+                    timeStamp = timeStamp + 1200;
+                }
+                else
+                {
+                    timeStamp = timeStamp + 600;
                 }
             }
 
@@ -460,7 +460,7 @@ namespace EvroLio.Weather.Helper
             try
             {
                 // zoom=11 asks the reverse lookup for a result at about city level.
-                var url = $"https://nominatim.openstreetmap.org/reverse?format=geojson&email={model.email}&layer=address&zoom=11&lat={model.lat}&lon={model.lon}";
+                var url = FormattableString.Invariant($"https://nominatim.openstreetmap.org/reverse?format=geojson&email={model.email}&layer=address&zoom=11&lat={model.lat}&lon={model.lon}");
                 var response = await client.GetFromJsonAsync<ReverseResultGeoJsonModel.Root>(url);
 
                 if (response != null && response.features != null && response.features.Count > 0)
@@ -502,7 +502,7 @@ namespace EvroLio.Weather.Helper
 
             try
             {
-                var url = $"https://api-bdc.net/data/reverse-geocode?latitude={model.lat}&longitude={model.lon}&localityLanguage=en&key={model.apikey}";
+                var url = FormattableString.Invariant($"https://api-bdc.net/data/reverse-geocode?latitude={model.lat}&longitude={model.lon}&localityLanguage=en&key={model.apikey}");
                 var response = await client.GetFromJsonAsync<BigDataCloud.Root>(url);
 
                 if (response != null)

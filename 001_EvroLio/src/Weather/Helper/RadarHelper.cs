@@ -786,7 +786,7 @@ namespace EvroLio.Weather.Helper
             Door.ClrEol();
 
             //Create background image only one time for reuse
-            string backMap = $"https://maps.geoapify.com/v1/staticmap?style=osm-bright-smooth&width=455&height=270&center=lonlat:{longitude},{latitude}&zoom={mapZoom}&apiKey={apiKey}";
+            string backMap = FormattableString.Invariant($"https://maps.geoapify.com/v1/staticmap?style=osm-bright-smooth&width=455&height=270&center=lonlat:{longitude},{latitude}&zoom={mapZoom}&apiKey={apiKey}");
             byte[] backBytes = await client.GetByteArrayAsync(backMap);
             using Image<Rgba32> background = Image.Load<Rgba32>(backBytes);
 
@@ -1787,8 +1787,8 @@ namespace EvroLio.Weather.Helper
                 {
                     // The tile path is built as host + frame path / colour / zoom / lat / lon,
                     // followed by a fixed size and options segment. Latitude and longitude are
-                    // formatted with the current culture.
-                    currentUrl = $"{model.host}{model.radar.past[index].path}/{color}/{mapZoom}/{latitude}/{longitude}/4/1_1.png";
+                    // formatted with the invariant culture.
+                    currentUrl = FormattableString.Invariant($"{model.host}{model.radar.past[index].path}/{color}/{mapZoom}/{latitude}/{longitude}/4/1_1.png");
                 }
                 else
                 {
@@ -1796,7 +1796,7 @@ namespace EvroLio.Weather.Helper
                     // frames are read from the start of their own list.
                     if (index == radarCount)
                         index = 0;
-                    currentUrl = $"{model.host}{model.radar.nowcast[index].path}/{color}/{mapZoom}/{latitude}/{longitude}/4/1_1.png";
+                    currentUrl = FormattableString.Invariant($"{model.host}{model.radar.nowcast[index].path}/{color}/{mapZoom}/{latitude}/{longitude}/4/1_1.png");
                 }
 
                 //Create image and add.
@@ -1887,7 +1887,7 @@ namespace EvroLio.Weather.Helper
                 }
 
                 // The infrared tile path ends in a different fixed segment from the radar tiles.
-                currentUrl = $"{model.host}{model.satellite.infrared[i].path}/{color}/{mapZoom}/{latitude}/{longitude}/0/0_0.png";
+                currentUrl = FormattableString.Invariant($"{model.host}{model.satellite.infrared[i].path}/{color}/{mapZoom}/{latitude}/{longitude}/0/0_0.png");
 
                 //Create image and add.
                 images.Add(await ConvertImage(client, currentUrl, imageZoom));
@@ -2341,7 +2341,7 @@ namespace EvroLio.Weather.Helper
             Door.Write($"\u001b[37;1mLoading basemap...");
 
             //Create background image only one time for reuse
-            string backMap = $"https://maps.geoapify.com/v1/staticmap?style=osm-bright-smooth&width=512&height=300&center=lonlat:{longitude},{latitude}&zoom={mapZoom}&apiKey={apiKey}";
+            string backMap = FormattableString.Invariant($"https://maps.geoapify.com/v1/staticmap?style=osm-bright-smooth&width=512&height=300&center=lonlat:{longitude},{latitude}&zoom={mapZoom}&apiKey={apiKey}");
             byte[] backBytes = await client.GetByteArrayAsync(backMap);
             using Image<Rgba32> background = Image.Load<Rgba32>(backBytes);
 
@@ -2375,7 +2375,7 @@ namespace EvroLio.Weather.Helper
 
                 if (idx < radarCount)
                 {
-                    currentUrl = $"{model.host}{model.radar.past[index].path}/{color}/{imageZoom}/{latitude}/{longitude}/4/1_1.png";
+                    currentUrl = FormattableString.Invariant($"{model.host}{model.radar.past[index].path}/{color}/{imageZoom}/{latitude}/{longitude}/4/1_1.png");
                 }
                 else
                 {
@@ -2383,7 +2383,7 @@ namespace EvroLio.Weather.Helper
                     // ConvertSixelRadar picks the timestamps.
                     if (index == radarCount)
                         index = 0;
-                    currentUrl = $"{model.host}{model.radar.nowcast[index].path}/{color}/{imageZoom}/{latitude}/{longitude}/4/1_1.png";
+                    currentUrl = FormattableString.Invariant($"{model.host}{model.radar.nowcast[index].path}/{color}/{imageZoom}/{latitude}/{longitude}/4/1_1.png");
                 }
 
                 // city, the zoom and the coordinates are passed through to ImageProcessing
@@ -2425,7 +2425,7 @@ namespace EvroLio.Weather.Helper
             Door.Write($"\u001b[37;1mLoading basemap...");
 
             //Create background image only one time for reuse
-            string backMap = $"https://maps.geoapify.com/v1/staticmap?style=osm-bright-smooth&width=512&height=300&center=lonlat:{longitude},{latitude}&zoom={mapZoom}&apiKey={apiKey}";
+            string backMap = FormattableString.Invariant($"https://maps.geoapify.com/v1/staticmap?style=osm-bright-smooth&width=512&height=300&center=lonlat:{longitude},{latitude}&zoom={mapZoom}&apiKey={apiKey}");
             byte[] backBytes = await client.GetByteArrayAsync(backMap);
             using Image<Rgba32> background = Image.Load<Rgba32>(backBytes);
 
@@ -2457,7 +2457,7 @@ namespace EvroLio.Weather.Helper
                     Door.Write($"{progressChar}");
                 }
 
-                currentUrl = $"{model.host}{model.satellite.infrared[index].path}/{color}/{imageZoom}/{latitude}/{longitude}/0/0_0.png";
+                currentUrl = FormattableString.Invariant($"{model.host}{model.satellite.infrared[index].path}/{color}/{imageZoom}/{latitude}/{longitude}/0/0_0.png");
 
                 images.Add(await ImageProcessing.ConvertSixelImage(client, currentUrl, city, imageZoom, latitude, longitude, background));
                 index++;
