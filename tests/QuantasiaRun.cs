@@ -21,7 +21,7 @@ public sealed class QuantasiaRun : IDisposable
 	public QuantasiaRun(bool sixel = false, bool aiUp = true, int access = 100, int minutes = 60, params string[] doorArgs)
 	{
 		Folder = Path.Combine(Path.GetTempPath(), $"quantasia-{Guid.NewGuid():N}");
-		string build = Path.Combine(Root, "002_QuantasiaWin/bin", new DirectoryInfo(AppContext.BaseDirectory).Parent.Name, "net10.0");
+		string build = Path.Combine(Root, "QuantasiaWin/bin", new DirectoryInfo(AppContext.BaseDirectory).Parent.Name, "net10.0");
 		foreach (string file in Directory.GetFiles(build, "*", SearchOption.AllDirectories))
 		{
 			string copy = Path.Combine(Folder, Path.GetRelativePath(build, file));
