@@ -70,8 +70,6 @@ namespace EvroLio.Weather.Helper
             bool viewAgain = false;
             CityModel cityModel = new CityModel();
             List<List<string>> images = new List<List<string>>();
-            _ = new List<string>();
-            _ = string.Empty;
             // Past frames come first in the animation and nowcast frames after them, so the past
             // count is the index where the timestamp source switches.
             int radarCount = model.radar.past.Count;
@@ -290,8 +288,6 @@ namespace EvroLio.Weather.Helper
             bool viewAgain = false;
             CityModel cityModel = new CityModel();
             List<List<string>> images = new List<List<string>>();
-            _ = new List<string>();
-            _ = string.Empty;
 
             // Every tile counts as past data here, so idx never reaches the else branch and the
             // FUTURE tag is never set in this viewer.
@@ -471,7 +467,7 @@ namespace EvroLio.Weather.Helper
             {
                 // Example with 12 tiles: the sixth tile gives 50 (green), the seventh gives 58.33,
                 // which rounds to 58 (yellow), and the tenth gives 83 (red).
-                progressPct = Math.Round(CalculatePercentageComplete(totalCount, idx + 1)); ;
+                progressPct = Math.Round(CalculatePercentageComplete(totalCount, idx + 1));
 
                 string img = (idx + 1).ToString("D2");
                 if (idx == 0)
@@ -793,7 +789,7 @@ namespace EvroLio.Weather.Helper
             //Generate blipmaps without background
             for (int idx = 0; idx < totalCount; idx++)
             {
-                progressPct = Math.Round(CalculatePercentageComplete(totalCount, idx + 1)); ;
+                progressPct = Math.Round(CalculatePercentageComplete(totalCount, idx + 1));
 
                 string img = (idx + 1).ToString("D2");
                 if (idx == 0)
@@ -924,7 +920,6 @@ namespace EvroLio.Weather.Helper
             bool viewAgain = false;
             CityModel cityModel = new CityModel();
             List<List<string>> images = new List<List<string>>();
-            _ = string.Empty;
 
             if (useBaseMap)
                 cityModel = await InitBaseMap(client, limitBaseMap, latitude, longitude, desc, city, emailAddress, geocodeApi, apiKey);
