@@ -660,7 +660,7 @@ namespace EvroLio.Weather.Helper
                     Door.TextColor(Door.LightGreen);
                     Door.Write($"{c}");
 
-                    Door.TextBackground(0);
+                    Door.TextBackground(Door.Black);
                     Door.TextColor(frameBack);
                     Door.GotoXY(28, 24);
                     Door.Write($"{'\u00dc'}{'\u00dc'}{'\u00dc'}{'\u00dc'}{'\u00dc'}{'\u00dc'}{'\u00dc'}{'\u00db'}{'\u00db'}{'\u00db'}{'\u00db'}{'\u00db'}{'\u00db'}{'\u00db'}{'\u00db'}{'\u00db'}{'\u00db'}{'\u00db'}{'\u00db'}{'\u00dc'}{'\u00dc'}{'\u00dc'}{'\u00dc'}{'\u00dc'}{'\u00dc'}{'\u00dc'}");
@@ -724,7 +724,7 @@ namespace EvroLio.Weather.Helper
                             // the free frames.
                             if (isRegistered == false && idx == 0)
                             {
-                                Door.TextBackground(0);
+                                Door.TextBackground(Door.Black);
                                 Door.GotoXY(1, 21);
                                 Door.ClrEol();
                                 Door.GotoXY(1, 22);
@@ -1133,7 +1133,7 @@ namespace EvroLio.Weather.Helper
                     Door.TextColor(Door.LightGreen);
                     Door.Write($"{c}");
 
-                    Door.TextBackground(0);
+                    Door.TextBackground(Door.Black);
                     Door.TextColor(frameBack);
                     Door.GotoXY(28, 24);
                     Door.Write($"{'\u00dc'}{'\u00dc'}{'\u00dc'}{'\u00dc'}{'\u00dc'}{'\u00dc'}{'\u00dc'}{'\u00db'}{'\u00db'}{'\u00db'}{'\u00db'}{'\u00db'}{'\u00db'}{'\u00db'}{'\u00db'}{'\u00db'}{'\u00db'}{'\u00db'}{'\u00db'}{'\u00dc'}{'\u00dc'}{'\u00dc'}{'\u00dc'}{'\u00dc'}{'\u00dc'}{'\u00dc'}");
@@ -1194,7 +1194,7 @@ namespace EvroLio.Weather.Helper
                         {
                             if (isRegistered == false && idx == 0)
                             {
-                                Door.TextBackground(0);
+                                Door.TextBackground(Door.Black);
                                 Door.GotoXY(1, 21);
                                 Door.ClrEol();
                                 Door.GotoXY(1, 22);
@@ -1246,7 +1246,7 @@ namespace EvroLio.Weather.Helper
 
             // Resets the background so the cleared line is not painted with a leftover colour
             // before the sixel is written at the top-left.
-            Door.TextBackground(0);
+            Door.TextBackground(Door.Black);
             Door.GotoXY(1, 1);
             Door.ClrEol();
             Door.GotoXY(1, 1);
@@ -1369,7 +1369,7 @@ namespace EvroLio.Weather.Helper
                         {
                             if (isRegistered == false && i == 0)
                             {
-                                Door.TextBackground(0);
+                                Door.TextBackground(Door.Black);
                                 Door.GotoXY(1, 21);
                                 Door.ClrEol();
                                 Door.GotoXY(1, 22);
