@@ -1435,8 +1435,8 @@ namespace EvroLio.Weather.Helper
                         Door.GotoXY(66, 24);
                         Door.Write($"\u001b[30;1mAI-WX Weather");
 
-                        char? choice1 = Door.ReadKey();
-                        switch (choice1)
+                        char? pauseChoice = Door.ReadKey();
+                        switch (pauseChoice)
                         {
                             case 'E':
                             case 'e':
@@ -1480,8 +1480,8 @@ namespace EvroLio.Weather.Helper
                         Door.GotoXY(66, 24);
                         Door.Write($"\u001b[30;1mAI-WX Weather");
 
-                        char? choice1 = Door.ReadKey();
-                        switch (choice1)
+                        char? pauseChoice = Door.ReadKey();
+                        switch (pauseChoice)
                         {
                             case 'E':
                             case 'e':
@@ -1967,8 +1967,8 @@ namespace EvroLio.Weather.Helper
                                     Door.GotoXY(66, 24);
                                     Door.Write($"\u001b[30;1mAI-WX Weather");
 
-                                    char? choice1 = Door.ReadKey();
-                                    switch (choice1)
+                                    char? pauseChoice = Door.ReadKey();
+                                    switch (pauseChoice)
                                     {
                                         case 'E':
                                         case 'e':
@@ -2487,8 +2487,8 @@ namespace EvroLio.Weather.Helper
                         Door.GotoXY(66, 24);
                         Door.Write($"\u001b[30;1mAI-WX Weather");
 
-                        char? choice1 = Door.ReadKey();
-                        switch (choice1)
+                        char? pauseChoice = Door.ReadKey();
+                        switch (pauseChoice)
                         {
                             case 'E':
                             case 'e':
@@ -2542,8 +2542,8 @@ namespace EvroLio.Weather.Helper
                         Door.GotoXY(66, 24);
                         Door.Write($"\u001b[30;1mAI-WX Weather");
 
-                        char? choice1 = Door.ReadKey();
-                        switch (choice1)
+                        char? pauseChoice = Door.ReadKey();
+                        switch (pauseChoice)
                         {
                             case 'E':
                             case 'e':
