@@ -833,13 +833,13 @@ namespace EvroLio.Weather.Helper
 
             try
             {
-                byte[] backplating = Convert.FromBase64String(tile);
+                byte[] tileBytes = Convert.FromBase64String(tile);
 
                 // Cloning keeps the shared basemap untouched, so every frame starts from the same
                 // clean background. Drawing on back directly would pile all the tiles on top of
                 // each other.
                 using (var background = back.Clone())
-                using (var overlay = Image.Load<Rgba32>(backplating))
+                using (var overlay = Image.Load<Rgba32>(tileBytes))
                 {                    
                     Rgba32 borderColor = new Rgba32(0, 0, 0, 0);
                     int overlayX = 0;
