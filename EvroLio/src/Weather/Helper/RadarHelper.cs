@@ -1870,7 +1870,7 @@ namespace EvroLio.Weather.Helper
                     Door.Write($"\u001b[37;1m{img} of {model.satellite.infrared.Count}");
 
                     // Progress marks start at column 38 for the second frame, because the infrared
-                    // caption is three characters longer.
+                    // caption is three characters longer and puts two spaces before the first mark.
                     Door.GotoXY(i + 37, 1);
                     if (progressPct <= 50)
                         Door.TextColor(Door.LightGreen);
