@@ -1,7 +1,5 @@
 namespace EvroLio;
 
-using System.Runtime.InteropServices;
-
 /// <summary>
 /// Defines common character masks.
 /// </summary>
@@ -82,7 +80,7 @@ public static class CharacterMask
 	/// </summary>
 	public const string SlowFast = "SsFf";
 
-		/// <summary>
+	/// <summary>
 	/// Allow 'V', 'v', 'c', or 'C'
 	/// </summary>
 	public const string VerboseCondensed = "VvCc";
