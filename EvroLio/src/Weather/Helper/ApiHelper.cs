@@ -399,10 +399,10 @@ namespace EvroLio.Weather.Helper
                 // Writes straight to the door screen instead of ex.log, then returns an empty
                 // model with no frames.
                 Door.GotoXY(1, 2);
-                Door.TextColor(12);
+                Door.TextColor(Door.LightRed);
                 Door.WriteLn("Failed to calculate tile X/Y.");
                 Door.WriteLn(ex.Message ?? "");
-                Door.TextColor(15);
+                Door.TextColor(Door.White);
                 Door.WriteLn("Check to make sure your rainbow.ai API Key is correct in lwsdoor.ini.");
                 return res;
             }
@@ -428,7 +428,7 @@ namespace EvroLio.Weather.Helper
                 }
                 catch (Exception ex)
                 {
-                    Door.TextColor(12);
+                    Door.TextColor(Door.LightRed);
                     Door.GotoXY(1, 8);
                     Door.Write($"Failed for image: {i}, time: {timeStamp}: {ex.Message}");
                 }

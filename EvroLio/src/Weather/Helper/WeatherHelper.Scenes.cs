@@ -17,7 +17,7 @@ namespace EvroLio.Weather.Helper
 		{
 			// Set before the first row so that any glyph whose row codes leave the foreground
 			// unchanged still uses this colour.
-			Door.TextColor(15);
+			Door.TextColor(Door.White);
 			Door.GotoXY(1, 2);
 			// The source holds Unicode glyphs, which are converted so the shade and block
 			// characters reach the terminal as single CP437 bytes. The escape codes are plain
@@ -49,7 +49,7 @@ namespace EvroLio.Weather.Helper
 			Door.Write(Cp437Converter.ConvertToCP437("\x1b[33;40m▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀" ));
 			// Resets the background to black so that later output is not drawn on the colour the
 			// last row left active.
-			Door.TextBackground(0);
+			Door.TextBackground(Door.Black);
 		}
 		/// <summary>
 		/// This scene matches the sunny one, with ▓ clouds added to the sky on rows 2 to 8. Rows 9
@@ -57,7 +57,7 @@ namespace EvroLio.Weather.Helper
 		/// </summary>
 		public static void DrawPartlyCloudy()
 		{
-			Door.TextColor(15);
+			Door.TextColor(Door.White);
 			Door.GotoXY(1, 2);
 			Door.Write(Cp437Converter.ConvertToCP437("\x1b[37;44m                                    ▓▓▓▓▓▓▓▓▓▓▓▓▓▓▓▓▓▓                         " ));
 			Door.GotoXY(1, 3);
@@ -80,7 +80,7 @@ namespace EvroLio.Weather.Helper
 			Door.Write(Cp437Converter.ConvertToCP437("\x1b[32;1;40m░░▒▒▒▒▒▒▒▒▒▒▒▒░░░░░░░░▒▒▒▒▒▒▒▒▒░░░░░░░░░░░░░░░░░░░░░░░░░░░░░░░░░░▒▒▒▒▒▒▒▒▒▒░░░░" ));
 			Door.GotoXY(1, 12);
 			Door.Write(Cp437Converter.ConvertToCP437("\x1b[33;40m▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀" ));
-			Door.TextBackground(0);
+			Door.TextBackground(Door.Black);
 		}
 		/// <summary>
 		/// The sky becomes 47;1, a light background with bold, and there is no sun.
@@ -89,7 +89,7 @@ namespace EvroLio.Weather.Helper
 		{
 			// The sky rows' 47;1 sets only the background and bold, so the cloud glyphs take their
 			// foreground from this call.
-			Door.TextColor(15);
+			Door.TextColor(Door.White);
 			Door.GotoXY(1, 2);
 			Door.Write(Cp437Converter.ConvertToCP437("\x1b[47;1m                                    ▓▓▓▓▓▓▓▓▓▓▓▓▓▓▓▓▓▓                         " ));
 			Door.GotoXY(1, 3);
@@ -112,7 +112,7 @@ namespace EvroLio.Weather.Helper
 			Door.Write(Cp437Converter.ConvertToCP437("\x1b[32;1;40m░░▒▒▒▒▒▒▒▒▒▒▒▒░░░░░░░░▒▒▒▒▒▒▒▒▒░░░░░░░░░░░░░░░░░░░░░░░░░░░░░░░░░░▒▒▒▒▒▒▒▒▒▒░░░░" ));
 			Door.GotoXY(1, 12);
 			Door.Write(Cp437Converter.ConvertToCP437("\x1b[33;40m▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀" ));
-			Door.TextBackground(0);
+			Door.TextBackground(Door.Black);
 		}
 		/// <summary>
 		/// Backticks and a '.' fall as rain beneath the clouds. The \x1b[0m after some hill
@@ -121,7 +121,7 @@ namespace EvroLio.Weather.Helper
 		/// </summary>
 		public static void DrawCloudyRain()
 		{
-			Door.TextColor(15);
+			Door.TextColor(Door.White);
 			Door.GotoXY(1, 2);
 			Door.Write(Cp437Converter.ConvertToCP437("\x1b[47;1m                                    ▓▓▓▓▓▓▓▓▓▓▓▓▓▓▓▓▓▓                         " ));
 			Door.GotoXY(1, 3);
@@ -144,7 +144,7 @@ namespace EvroLio.Weather.Helper
 			Door.Write(Cp437Converter.ConvertToCP437("\x1b[32;1;40m░░▒▒▒▒▒▒▒▒▒▒▒▒░░░░░░░░▒▒▒▒▒▒▒▒▒░░░░░░░░░░░░░░░░░░░░░░░░░░░░░░░░░░▒▒▒▒▒▒▒▒▒▒░░░░" ));
 			Door.GotoXY(1, 12);
 			Door.Write(Cp437Converter.ConvertToCP437("\x1b[33;40m▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀" ));
-			Door.TextBackground(0);
+			Door.TextBackground(Door.Black);
 		}
 		/// <summary>
 		/// There is no TextColor call here. Row 2 sets only the 30;1 foreground, so its light
@@ -179,7 +179,7 @@ namespace EvroLio.Weather.Helper
 			Door.Write(Cp437Converter.ConvertToCP437("\x1b[32;1;40m░░▒▒▒▒▒▒▒▒▒▒▒▒░░░░░░░░▒▒▒▒▒▒▒▒▒░░░░░░░░░░░░░░░░░░░░░░░░░░░░░░░░░░▒▒▒▒▒▒▒▒▒▒░░░░" ));
 			Door.GotoXY(1, 12);
 			Door.Write(Cp437Converter.ConvertToCP437("\x1b[33;40m▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀" ));
-			Door.TextBackground(0);
+			Door.TextBackground(Door.Black);
 		}
 		/// <summary>
 		/// The flakes are '*' characters. The hills use 37;47 and the ground uses 30;47 on a light
@@ -188,7 +188,7 @@ namespace EvroLio.Weather.Helper
 		/// </summary>
 		public static void DrawCloudySnow()
 		{
-			Door.TextColor(15);
+			Door.TextColor(Door.White);
 			Door.GotoXY(1, 2);
 			Door.Write(Cp437Converter.ConvertToCP437("\x1b[47;1m                                    ▓▓▓▓▓▓▓▓▓▓▓▓▓▓▓▓▓▓                         " ));
 			Door.GotoXY(1, 3);
@@ -213,7 +213,7 @@ namespace EvroLio.Weather.Helper
 			Door.Write(Cp437Converter.ConvertToCP437("\x1b[30;47m░░▒▒▒▒▒▒▒▒▒▒▒▒░░░░░░░░▒▒▒▒▒▒▒▒▒░░░░░░░░░░░░░░░░░░░░░░░░░░░░░░░░░░▒▒▒▒▒▒▒▒▒▒░░░░" ));
 			Door.GotoXY(1, 12);
 			Door.Write(Cp437Converter.ConvertToCP437("\x1b[33;40m▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀▀" ));
-			Door.TextBackground(0);
+			Door.TextBackground(Door.Black);
 		}
 	}
 }
