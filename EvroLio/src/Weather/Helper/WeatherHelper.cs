@@ -238,13 +238,13 @@ namespace EvroLio.Weather.Helper
         /// Converts a wind bearing in whole degrees, measured clockwise from north, to one of 16
         /// compass points.
         /// </summary>
-        public static string WindDirection(int num)
+        public static string WindDirection(int degrees)
         {
             // Each compass point covers 22.5 degrees, so dividing and rounding picks the nearest
             // point. For example, 350 / 22.5 = 15.56, which rounds to 16, and 16 % 16 = 0 gives
             // "N". Whole-degree input never lands exactly on a .5 midpoint, so the rounding mode
             // does not matter.
-            double val = Math.Round(num / 22.5);
+            double val = Math.Round(degrees / 22.5);
             // The order must run clockwise from north in 22.5 degree steps, because the index is
             // the rounded step count.
             string[] arr = { "N", "NNE", "NE", "ENE", "E", "ESE", "SE", "SSE", "S", "SSW", "SW", "WSW", "W", "WNW", "NW", "NNW" };
