@@ -176,7 +176,7 @@ public static class Door
 			LocalLogin = false;
 			// IAC WILL ECHO, IAC WILL SUPPRESS-GO-AHEAD: the caller sends each key at once and
 			// does not echo it.
-			Send(new byte[] { 255, 251, 1, 255, 251, 3 });
+			Send(new byte[] { (byte)TelnetCommand.IAC, (byte)TelnetCommand.Will, (byte)TelnetOption.Echo, (byte)TelnetCommand.IAC, (byte)TelnetCommand.Will, (byte)TelnetOption.SuppressGoAhead });
 			LORLEDORLog.Log(LogLevel.Info, "Telnet connection opened");
 		}
 	}
