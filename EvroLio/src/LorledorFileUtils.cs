@@ -11,8 +11,7 @@ namespace EvroLio
         public static string GetUnique8FileName()
         {
             // GetRandomFileName gives an 8.3 name, so dropping the extension leaves 8 characters.
-            string file = Path.GetFileNameWithoutExtension(Path.GetRandomFileName());
-            return file;
+            return Path.GetFileNameWithoutExtension(Path.GetRandomFileName());
         }
         /// <summary>
         /// Returns a name like "CHAT_" plus 8 random characters, "_" and ii, e.g. ii = 3 gives
@@ -126,8 +125,7 @@ namespace EvroLio
         {
             bool result = true;
 
-            string temp = name;
-            string newPath = Path.Combine(EvroLio.ProcessUtils.StartupPath, temp);
+            string newPath = Path.Combine(EvroLio.ProcessUtils.StartupPath, name);
 
             if (!Directory.Exists(newPath))
             {
