@@ -14,10 +14,10 @@ namespace EvroLio
             return Path.GetFileNameWithoutExtension(Path.GetRandomFileName());
         }
         /// <summary>
-        /// Returns a name like "CHAT_" plus 8 random characters, "_" and ii, e.g. ii = 3 gives
+        /// Returns a name like "CHAT_" plus 8 random characters, "_" and sequence, e.g. sequence = 3 gives
         /// "CHAT_xxxxxxxx_3.txt". Only the name is returned, not the full path.
         /// </summary>
-        public static string GetUnique83TxtNameSeq(string directory, int ii)
+        public static string GetUnique83TxtNameSeq(string directory, int sequence)
         {
             string filename;
             string fullpath;
@@ -25,7 +25,7 @@ namespace EvroLio
             do
             {
                 string temp = Path.GetRandomFileName();
-                filename = "CHAT_" + Path.GetFileNameWithoutExtension(temp) + "_" + ii.ToString() + ".txt";
+                filename = "CHAT_" + Path.GetFileNameWithoutExtension(temp) + "_" + sequence.ToString() + ".txt";
                 fullpath = Path.Combine(directory, filename);
             }
             while (System.IO.File.Exists(fullpath));
