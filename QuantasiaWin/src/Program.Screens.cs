@@ -578,7 +578,7 @@ internal partial class Program
     /// <summary>
     /// Logs a parameter the program does not know: it takes none of its own.
     /// </summary>
-    private static void _OnCLP(object sender, CommandLineParameterEventArgs e)
+    private static void Door_OnCLP(object sender, CommandLineParameterEventArgs e)
     {
         LORLEDORLog.Log(LogLevel.Warning, $"Unknown parameter -{e.Key}{e.Value}");
     }

@@ -37,7 +37,7 @@ internal partial class Program
             Door.MOREPrompt.ANSI = "|00 |4F                          Press Any Key To Continue                           ";
             Door.MOREPrompt.ANSILength = 79;
             Door.MOREPrompt.ASCII = "                           Press Any Key To Continue                           ";
-            Door.OnCLP += _OnCLP;
+            Door.OnCLP += Door_OnCLP;
             Door.OnHangUp += Door_OnHangUp;
             Door.OnTimeOut += Door_OnTimeOut;
             Door.OnTimeUp += Door_OnTimeUp;
