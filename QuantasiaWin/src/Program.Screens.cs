@@ -24,8 +24,8 @@ internal partial class Program
     private static bool _enableSixel;
     private static bool _sixelSupport;
     private static bool _isRegistered;
-    private static string _sixelResponse1 = string.Empty;
-    private static string _sixelResponse2 = string.Empty;
+    private static string _icyTermResponse = string.Empty;
+    private static string _syncTermResponse = string.Empty;
     private static string _terminalName = string.Empty;
 
     /// <summary>

@@ -243,10 +243,10 @@ internal partial class Program
             }
             Thread.Sleep(10);
         }
-        _sixelResponse1 = string.Join("", result);
+        _icyTermResponse = string.Join("", result);
 
         // icy = esc c 1 c esc [ 2 2 ; 1 ; 3 c 
-        if (_sixelResponse1.EndsWith("c") && _sixelResponse1.Contains("4"))
+        if (_icyTermResponse.EndsWith("c") && _icyTermResponse.Contains("4"))
         {
             // Drops any reply bytes still queued so they are not read later as menu input.
             Door.ClearBuffers();
@@ -270,8 +270,8 @@ internal partial class Program
             }
             Thread.Sleep(10);
         }
-        _sixelResponse2 = string.Join("", result);
-        if (_sixelResponse2.EndsWith("c") && _sixelResponse2.Contains("4"))
+        _syncTermResponse = string.Join("", result);
+        if (_syncTermResponse.EndsWith("c") && _syncTermResponse.Contains("4"))
         {
             Door.ClearBuffers();
             _terminalName = "SYNCTERM";
