@@ -386,9 +386,6 @@ namespace EvroLio.Weather.Helper
                 zoom = 7;
             }
 
-            // Tile X/Y comes from the requested zoom, not the capped one.
-            var tilexy = RainbowTileStitcher.LatLonToTileXY(latitude, longitude, simulatedZoomLevel);
-
             try
             {
                 var snapUrl = "https://api.rainbow.ai/tiles/v1/snapshot?token=" + apiKey;

@@ -73,7 +73,6 @@ namespace EvroLio.Weather.Helper
             // Past frames come first in the animation and nowcast frames after them, so the past
             // count is the index where the timestamp source switches.
             int radarCount = model.radar.past.Count;
-            int totalCount = model.radar.past.Count + model.radar.nowcast.Count;
             string futureData;
             int current = 0;
 
@@ -292,7 +291,6 @@ namespace EvroLio.Weather.Helper
             // Every tile counts as past data here, so idx never reaches the else branch and the
             // FUTURE tag is never set in this viewer.
             int radarCount = model.tile.Count;
-            int totalCount = model.tile.Count;
             string futureData;
             int current = 0;
 
@@ -456,7 +454,6 @@ namespace EvroLio.Weather.Helper
         {
             List<List<string>> images = new List<List<string>>();
 
-            int radarCount = model.tile.Count;
             int totalCount = model.tile.Count;
             int index = 0;
             double progressPct = 0;
@@ -768,7 +765,6 @@ namespace EvroLio.Weather.Helper
         {
             List<string> images = new List<string>();
 
-            int radarCount = model.tile.Count;
             int totalCount = model.tile.Count;
             int index = 0;
             double progressPct = 0;
@@ -841,7 +837,6 @@ namespace EvroLio.Weather.Helper
                 using (var background = back.Clone())
                 using (var overlay = Image.Load<Rgba32>(tileBytes))
                 {                    
-                    Rgba32 borderColor = new Rgba32(0, 0, 0, 0);
                     int overlayX = 0;
                     int overlayY = 0;
 
@@ -1086,9 +1081,7 @@ namespace EvroLio.Weather.Helper
             List<string> sixelRadar = new List<string>();
             string dateLabel = string.Empty;
 
-            string domain = model.host;
             int radarCount = model.radar.past.Count;
-            int totalCount = model.radar.past.Count + model.radar.nowcast.Count;
 
             if (isBeta)
             {
@@ -1305,7 +1298,6 @@ namespace EvroLio.Weather.Helper
             bool viewAgain = false;
             List<string> sixelRadar = new List<string>();
             string dateLabel = string.Empty;
-            string domain = model.host;
 
             if (isBeta)
             {
