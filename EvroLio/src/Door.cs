@@ -171,7 +171,7 @@ public static class Door
 
 		if (commType == 2)
 		{
-			_socket = new Socket(new SafeSocketHandle((IntPtr)handle, true));
+			_socket = new Socket(new SafeSocketHandle(handle, true));
 			ConnectionStream = new NetworkStream(_socket, true);
 			LocalLogin = false;
 			// IAC WILL ECHO, IAC WILL SUPPRESS-GO-AHEAD: the caller sends each key at once and
