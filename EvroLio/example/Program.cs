@@ -29,7 +29,7 @@ static async Task ShowWeather(HttpClient client)
 	Door.TextColor(7);
 	Door.Write("Place: ");
 	string name = Door.TextBox("", "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789 -.,'", '\0', 30, 30, 0x1F);
-	Door.TextBackground(0);
+	Door.TextBackground(Door.Black);
 	Door.WriteLn("");
 	if (string.IsNullOrWhiteSpace(name))
 	{

@@ -73,7 +73,7 @@ internal partial class Program
     /// </summary>
     private static async Task Intro()
     {
-        Door.TextBackground(0);
+        Door.TextBackground(Door.Black);
         Door.ClrScr();
         Door.TextColor(11);
         WriteCentered(8, "Q U A N T A S I A W I N");
@@ -81,12 +81,12 @@ internal partial class Program
         WriteCentered(10, "AI chat for your BBS");
         if (_isRegistered)
         {
-            Door.TextColor(10);
+            Door.TextColor(Door.LightGreen);
             WriteCentered(13, $"Registered to {_config.BbsName}");
         }
         else
         {
-            Door.TextColor(12);
+            Door.TextColor(Door.LightRed);
             WriteCentered(13, "UNREGISTERED: limited to three services");
         }
         if (_enableSixel && _sixelSupport)
@@ -94,7 +94,7 @@ internal partial class Program
             Door.TextColor(13);
             WriteCentered(15, $"Sixel graphics: {_terminalName}");
         }
-        Door.TextColor(15);
+        Door.TextColor(Door.White);
         WriteCentered(22, "Press any key to continue");
         Door.ReadKey();
     }
@@ -109,7 +109,7 @@ internal partial class Program
         {
             LORLEDORLog.Log(LogLevel.Info, $"Main menu: {SelectableCount()} services");
         }
-        Door.TextBackground(0);
+        Door.TextBackground(Door.Black);
         Door.ClrScr();
         Door.TextColor(11);
         WriteCentered(1, "QuantasiaWin - AI Chat");
@@ -124,7 +124,7 @@ internal partial class Program
         MenuItem("B", "Bot info");
         MenuItem("Q", "Quit");
         Door.GotoXY(1, 24);
-        Door.TextColor(15);
+        Door.TextColor(Door.White);
         Door.Write("Make your selection: ");
         Door.GotoXY(22, 24);
     }
@@ -138,7 +138,7 @@ internal partial class Program
         Service service = _filteredConfig.Services[n - 1];
         List<ChatMessage> messages = new List<ChatMessage>();
         LORLEDORLog.Log(LogLevel.Info, $"Chat with {service.Name} ({service.Model})");
-        Door.TextBackground(0);
+        Door.TextBackground(Door.Black);
         Door.ClrScr();
         Door.TextColor(11);
         Door.Write($"Chat with {service.Name} ({service.Model}): an empty line or Escape ends it.");
@@ -146,7 +146,7 @@ internal partial class Program
         while (true)
         {
             NextRow(false);
-            Door.TextColor(15);
+            Door.TextColor(Door.White);
             Door.Write("You: ");
             string text = Door.TextBox("", CharacterMask.All, '\0', 74, 74, 15);
             if (string.IsNullOrEmpty(text))
@@ -162,7 +162,7 @@ internal partial class Program
             }
             else
             {
-                Door.TextColor(10);
+                Door.TextColor(Door.LightGreen);
                 ShowLines(WordWrap($"{service.Name}: {answer}", 79), false);
             }
             _row++;
@@ -177,7 +177,7 @@ internal partial class Program
     private static async Task ListServicesForBot2BotChat()
     {
         int count = SelectableCount();
-        Door.TextBackground(0);
+        Door.TextBackground(Door.Black);
         Door.ClrScr();
         Door.TextColor(11);
         Door.Write("Bot-to-bot chat: pick two services and give the first an opening line.");
@@ -190,7 +190,7 @@ internal partial class Program
         if (second != null)
         {
             NextRow(false);
-            Door.TextColor(15);
+            Door.TextColor(Door.White);
             Door.Write("Opening line: ");
             opening = Door.TextBox("", CharacterMask.All, '\0', 65, 65, 15);
         }
@@ -215,7 +215,7 @@ internal partial class Program
                     Door.More();
                     break;
                 }
-                Door.TextColor(firstSpeaks ? 10 : 14);
+                Door.TextColor(firstSpeaks ? Door.LightGreen : Door.Yellow);
                 going = ShowLines(WordWrap($"{speaker.Name}: {answer}", 79), true);
                 listening.Add(new ChatMessage { Role = "user", Content = answer });
                 (speaking, listening) = (listening, speaking);
@@ -238,7 +238,7 @@ internal partial class Program
         int count = SelectableCount();
         while (true)
         {
-            Door.TextBackground(0);
+            Door.TextBackground(Door.Black);
             Door.ClrScr();
             Door.TextColor(11);
             Door.Write("Bot info: pick a service, or Q to return.");
@@ -273,7 +273,7 @@ internal partial class Program
         while (true)
         {
             List<Service> services = _config.Services ?? new List<Service>();
-            Door.TextBackground(0);
+            Door.TextBackground(Door.Black);
             Door.ClrScr();
             Door.TextColor(11);
             Door.Write("Sysop editor: the services in " + Path.GetFileName(TomlUtils.ConfigPath));
@@ -356,7 +356,7 @@ internal partial class Program
     private static void ExitDoor()
     {
         LORLEDORLog.Log(LogLevel.Info, "Caller left the door");
-        Door.TextBackground(0);
+        Door.TextBackground(Door.Black);
         Door.ClrScr();
         Door.TextColor(11);
         WriteCentered(11, "Thank you for using QuantasiaWin. Goodbye!");
@@ -381,7 +381,7 @@ internal partial class Program
         catch (Exception ex)
         {
             LORLEDORLog.Log(LogLevel.Error, $"{service.Name}: {ex.Message}");
-            Door.TextColor(12);
+            Door.TextColor(Door.LightRed);
             ShowLines(WordWrap($"{service.Name} failed: {ex.Message}", 79), canStop);
             return null;
         }
@@ -395,7 +395,7 @@ internal partial class Program
         for (int i = 0; i < count; i++)
         {
             NextRow(false);
-            Door.TextColor(14);
+            Door.TextColor(Door.Yellow);
             Door.Write($" {i + 1,2}");
             Door.TextColor(7);
             Door.Write(Fit($") {services[i].Name} ({services[i].Model})", 75));
@@ -405,7 +405,7 @@ internal partial class Program
     private static void MenuItem(string key, string text)
     {
         NextRow(false);
-        Door.TextColor(14);
+        Door.TextColor(Door.Yellow);
         Door.Write($"  {key}");
         Door.TextColor(7);
         Door.Write($") {text}");
@@ -426,7 +426,7 @@ internal partial class Program
     private static string Prompt(string label, string allowed, int length, string value = "", char passwordChar = '\0')
     {
         NextRow(false);
-        Door.TextColor(15);
+        Door.TextColor(Door.White);
         Door.Write(label);
         return Door.TextBox(value ?? string.Empty, allowed, passwordChar, length, length, 15);
     }
@@ -443,7 +443,7 @@ internal partial class Program
             Door.GotoXY(1, 24);
             if (canStop)
             {
-                Door.TextColor(15);
+                Door.TextColor(Door.White);
                 Door.Write("Press Q to stop, any other key to go on");
                 char? key = Door.ReadKey();
                 if (key == null || char.ToUpper(key.Value) == 'Q')
@@ -588,9 +588,9 @@ internal partial class Program
     /// </summary>
     private static void EndSession(string reason)
     {
-        Door.TextBackground(0);
+        Door.TextBackground(Door.Black);
         Door.ClrScr();
-        Door.TextColor(12);
+        Door.TextColor(Door.LightRed);
         Door.WriteLn(reason);
         Door.Shutdown();
         Environment.Exit(0);

@@ -110,7 +110,7 @@ internal partial class Program
                 {
                     // Input is limited to two characters from the listed set; a null reply skips
                     // the whole step and loops again.
-                    string s = Door.TextBox("", "`1234567890-=\\qwertyuiop[]asdfghjkl;\'zxcvbnm,./~!@#$%^&*()_+|QWERTYUIOP{}ASDFGHJKL:\"ZXCVBNM<>? ", '\0', 2, 2, 14);
+                    string s = Door.TextBox("", CharacterMask.All, '\0', 2, 2, 14);
                     if (s != null)
                     {
                         // Upper-casing lets the letter commands match in either case.
@@ -214,15 +214,15 @@ internal partial class Program
     /// </summary>
     private static bool SixelSupport()
     {
-        Door.TextBackground(0);
+        Door.TextBackground(Door.Black);
         Door.ClrScr();
         Door.GotoXY(1, 1);
-        Door.TextColor(14);
+        Door.TextColor(Door.Yellow);
         Door.Write("Quantasia is checking your terminal software for Sixel support...");
         Thread.Sleep(1);
 
         // Colour 0 on the black background set above hides any reply the terminal echoes.
-        Door.TextColor(0);
+        Door.TextColor(Door.Black);
         Door.GotoXY(1, 2);
 
         // Check for ICY Term Sixel support
